@@ -33,4 +33,4 @@ nginx -p "$tmp" -c "$tmp/nginx.conf" -e "$tmp/error.log" &
 nginx=$!
 trap 'kill $fastcgi $nginx 2>/dev/null; rm -rf "$tmp"' EXIT
 trap 'exit 0' INT TERM
-wait
+wait -n
