@@ -29,7 +29,7 @@ namespace MOSS.CustomAdminPages.EventHandlers.Tests
             Assert.StartsWith("EditEH.aspx?level=list&erid=5e0c2a41-7f3b-4b8e-9d61-0a1f3c6b2e03&list=Announcements", Site.Link(html, "Contoso.Receivers.AnnouncementMailer", "Edit"));
             Assert.StartsWith("DelEH.aspx?level=site&erid=5e0c2a41-7f3b-4b8e-9d61-0a1f3c6b2e01&list=", Site.Link(html, "Contoso.Receivers.WebGuard", "Remove"));
             Assert.Contains(Site.Row("Shared Documents", "Microsoft.Office.Policy.AuditReceiver", "ItemUpdated", "1000") + "<TD class='ms-vb2'>Microsoft.Office.Policy, Version=12.0.0.0, Culture=neutral, PublicKeyToken=null</TD><TD class='ms-vb2'>Edit | Remove</TD>", html);
-            Assert.Contains("Contoso.Receivers.DocumentStamp</TD><TD class='ms-vb2'>ItemCheckedIn</TD><TD class='ms-vb2'>10000</TD><TD class='ms-vb2'>Contoso.Receivers, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null</TD><TD class='ms-vb2'>Edit | Remove</TD>", html);
+            Assert.Contains(Site.Row("Document", "Contoso.Receivers.DocumentStamp", "ItemCheckedIn", "10000") + "<TD class='ms-vb2'>Contoso.Receivers, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null</TD><TD class='ms-vb2'>Edit | Remove</TD>", html);
             Assert.DoesNotContain("Workflow History", html);
             Assert.DoesNotContain("HistoryTrimmer", html);
         }
