@@ -30,7 +30,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
       if (!this.IsPostBack)
       {
-        using (SPWeb web = SPContext.GetContext(this.Context).Web)
+        SPWeb web = SPContext.GetContext(this.Context).Web;
         {
           // Populate Content Type dropdown box
           foreach (SPContentType ct in web.ContentTypes)
@@ -163,7 +163,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
     private void SaveWebEH(string asmName, string className)
     {
       // Get the current web.
-      using (SPWeb web = SPContext.GetContext(this.Context).Web)
+      SPWeb web = SPContext.GetContext(this.Context).Web;
       {
         // Loop through all checked events and register an event receiver
         // according to the user's input.
@@ -201,7 +201,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
     private void SaveListEH(string asmName, string className)
     {
       // Get the current web.
-      using (SPWeb web = SPContext.GetContext(this.Context).Web)
+      SPWeb web = SPContext.GetContext(this.Context).Web;
       {
         // Reference to the selected list object in the current web.
         SPList list = web.Lists[SelLists.SelectedItem.Value.ToString()];
@@ -304,7 +304,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
     private void SaveCTEH(string asmName, string className)
     {
       // Get the current web.
-      using (SPWeb web = SPContext.GetContext(this.Context).Web)
+      SPWeb web = SPContext.GetContext(this.Context).Web;
       {
         // Reference to the selected content type object in the current web.
         SPContentType ct = web.ContentTypes[SelCT.SelectedItem.Value.ToString()];

@@ -18,7 +18,14 @@ namespace Microsoft.SharePoint
 
         public SPWeb Web
         {
-            get { return web; }
+            get
+            {
+                if (web.Disposed)
+                {
+                    throw new ObjectDisposedException("SPWeb", "The context web belongs to the host and has been disposed.");
+                }
+                return web;
+            }
         }
 
         public static SPContext GetContext(HttpContext context)
@@ -63,8 +70,12 @@ namespace Microsoft.SharePoint
         {
         }
 
+        internal bool Disposed { get; private set; }
+
+        // The context web is the host's, shared by every request: once disposed, it can't be used again.
         public void Dispose()
         {
+            Disposed = true;
         }
     }
 

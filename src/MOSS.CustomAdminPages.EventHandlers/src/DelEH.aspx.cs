@@ -52,7 +52,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
         private void PopSite(string erid)
         {
-            using (SPWeb web = SPContext.GetContext(this.Context).Web)
+            SPWeb web = SPContext.GetContext(this.Context).Web;
             {
                 Guid eWebHandlerId = new Guid(erid);
 
@@ -72,7 +72,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
         private void PopList(string erid, string listname)
         {
-            using (SPWeb web = SPContext.GetContext(this.Context).Web)
+            SPWeb web = SPContext.GetContext(this.Context).Web;
             {
                 Guid eListHandlerId = new Guid(erid);
 
@@ -94,7 +94,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
         private void PopCT(string id, string listname, string ctname)
         {
-            using (SPWeb web = SPContext.GetContext(this.Context).Web)
+            SPWeb web = SPContext.GetContext(this.Context).Web;
             {
                 Guid eCTHandlerId = new Guid(id);
 
@@ -115,7 +115,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
         {
             if (litLevel.Text.StartsWith("Site"))
             {
-                using (SPWeb web = SPContext.GetContext(this.Context).Web)
+                SPWeb web = SPContext.GetContext(this.Context).Web;
                 {
                     try
                     {
@@ -135,7 +135,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
             if (litLevel.Text.StartsWith("List"))
             {
-                using (SPWeb web = SPContext.GetContext(this.Context).Web)
+                SPWeb web = SPContext.GetContext(this.Context).Web;
                 {
                     try
                     {

@@ -56,7 +56,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
         private void PopSite(string erid)
         {
-            using (SPWeb web = SPContext.GetContext(this.Context).Web)
+            SPWeb web = SPContext.GetContext(this.Context).Web;
             {
                 Guid eWebHandlerId = new Guid(erid);
                 SPEventReceiverDefinition d = (SPEventReceiverDefinition)web.EventReceivers[eWebHandlerId];
@@ -73,7 +73,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
         private void PopList(string erid, string listname)
         {
-            using (SPWeb web = SPContext.GetContext(this.Context).Web)
+            SPWeb web = SPContext.GetContext(this.Context).Web;
             {
                 Guid eListHandlerId = new Guid(erid);
 
@@ -109,7 +109,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
             if (litLevel.Text.StartsWith("Site"))
             {
-                using (SPWeb web = SPContext.GetContext(this.Context).Web)
+                SPWeb web = SPContext.GetContext(this.Context).Web;
                 {
                     Guid erid = new Guid(litEventID.Text.ToString());
 
@@ -121,7 +121,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
             }
             if (litLevel.Text.StartsWith("List"))
             {
-                using (SPWeb web = SPContext.GetContext(this.Context).Web)
+                SPWeb web = SPContext.GetContext(this.Context).Web;
                 {
                     string listname = HttpUtility.HtmlDecode(litLevel.Text.Replace("List : ",""));
                     Guid erid = new Guid(litEventID.Text.ToString());

@@ -41,7 +41,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
             if (FilType == string.Empty) FilType = "ALL";
 
             bool bAlternating = true;
-            using (SPWeb web = SPContext.GetContext(this.Context).Web)
+            SPWeb web = SPContext.GetContext(this.Context).Web;
             {
                 StringBuilder sb = new StringBuilder();
                 string editUrl;
