@@ -59,7 +59,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 // populate Web Event Receiver tab
                 litLevel.Text = "Site: " + HttpUtility.HtmlEncode(web.Title.ToString());
 
-                SPEventReceiverDefinition d = (SPEventReceiverDefinition)web.EventReceivers[eWebHandlerId];
+                SPEventReceiverDefinition d = web.EventReceivers[eWebHandlerId];
                 litSeq.Text = d.SequenceNumber.ToString();
                 litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
                 litEventID.Text = d.Id.ToString();
@@ -80,7 +80,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 SPList list = web.Lists[listname];
                 litLevel.Text = "List : " + HttpUtility.HtmlEncode(list.Title);
 
-                SPEventReceiverDefinition d = (SPEventReceiverDefinition)list.EventReceivers[eListHandlerId];
+                SPEventReceiverDefinition d = list.EventReceivers[eListHandlerId];
                 litSeq.Text = d.SequenceNumber.ToString();
                 litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
                 litEventID.Text = d.Id.ToString();
@@ -101,7 +101,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 // populate Web Event Receiver tab
                 litLevel.Text = "Content Type: " + HttpUtility.HtmlEncode(ctname);
 
-                SPEventReceiverDefinition d = (SPEventReceiverDefinition)web.ContentTypes[ctname].EventReceivers[eCTHandlerId];
+                SPEventReceiverDefinition d = web.ContentTypes[ctname].EventReceivers[eCTHandlerId];
                 litSeq.Text = d.SequenceNumber.ToString();
                 litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
                 litEventID.Text = d.Id.ToString();
@@ -121,7 +121,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                     {
                         Guid erid = new Guid(litEventID.Text.ToString());
                         
-                        SPEventReceiverDefinition d = (SPEventReceiverDefinition) web.EventReceivers[erid];
+                        SPEventReceiverDefinition d = web.EventReceivers[erid];
                         d.Delete();
                         web.Update();
                     }
@@ -144,7 +144,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                         
                         SPList list = web.Lists[listname];
 
-                        SPEventReceiverDefinition d = (SPEventReceiverDefinition)list.EventReceivers[erid];
+                        SPEventReceiverDefinition d = list.EventReceivers[erid];
                         d.Delete();
                         list.Update();
                     }

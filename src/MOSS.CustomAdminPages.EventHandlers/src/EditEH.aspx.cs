@@ -59,7 +59,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
             SPWeb web = SPContext.GetContext(this.Context).Web;
             {
                 Guid eWebHandlerId = new Guid(erid);
-                SPEventReceiverDefinition d = (SPEventReceiverDefinition)web.EventReceivers[eWebHandlerId];
+                SPEventReceiverDefinition d = web.EventReceivers[eWebHandlerId];
 
                 // populate Event Receiver tab
                 litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
@@ -79,7 +79,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
                 // populate Web Event Receiver tab
                 SPList list = web.Lists[listname];
-                SPEventReceiverDefinition d = (SPEventReceiverDefinition)list.EventReceivers[eListHandlerId];
+                SPEventReceiverDefinition d = list.EventReceivers[eListHandlerId];
                 litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
                 litClass.Text = HttpUtility.HtmlEncode(d.Class.ToString());
                 litLevel.Text = "List : " + HttpUtility.HtmlEncode(list.Title.ToString());
@@ -113,7 +113,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 {
                     Guid erid = new Guid(litEventID.Text.ToString());
 
-                    SPEventReceiverDefinition d = (SPEventReceiverDefinition) web.EventReceivers[erid];
+                    SPEventReceiverDefinition d = web.EventReceivers[erid];
                     d.SequenceNumber = Int32.Parse(TxtSequence.Text);
                     d.Update();
                     web.Update();
@@ -127,7 +127,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                     Guid erid = new Guid(litEventID.Text.ToString());
                     SPList list = web.Lists[listname];
 
-                    SPEventReceiverDefinition d = (SPEventReceiverDefinition) list.EventReceivers[erid];
+                    SPEventReceiverDefinition d = list.EventReceivers[erid];
                     d.SequenceNumber = Int32.Parse(TxtSequence.Text);
                     d.Update();
                     list.Update();
