@@ -204,7 +204,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
       SPWeb web = SPContext.GetContext(this.Context).Web;
       {
         // Reference to the selected list object in the current web.
-        SPList list = web.Lists[SelLists.SelectedItem.Value.ToString()];
+        SPList list = web.Lists[SelLists.SelectedItem.Value];
 
         // Loop through all checked events and register an event receiver
         // according to the user's input.
@@ -307,7 +307,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
       SPWeb web = SPContext.GetContext(this.Context).Web;
       {
         // Reference to the selected content type object in the current web.
-        SPContentType ct = web.ContentTypes[SelCT.SelectedItem.Value.ToString()];
+        SPContentType ct = web.ContentTypes[SelCT.SelectedItem.Value];
 
         // Loop through all checked events and register an event receiver
         // according to the user's input.

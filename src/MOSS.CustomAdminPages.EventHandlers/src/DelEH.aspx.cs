@@ -57,13 +57,13 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 Guid eWebHandlerId = new Guid(erid);
 
                 // populate Web Event Receiver tab
-                litLevel.Text = "Site: " + HttpUtility.HtmlEncode(web.Title.ToString());
+                litLevel.Text = "Site: " + HttpUtility.HtmlEncode(web.Title);
 
                 SPEventReceiverDefinition d = web.EventReceivers[eWebHandlerId];
                 litSeq.Text = d.SequenceNumber.ToString();
-                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
+                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly);
                 litEventID.Text = d.Id.ToString();
-                litClass.Text = HttpUtility.HtmlEncode(d.Class.ToString());
+                litClass.Text = HttpUtility.HtmlEncode(d.Class);
                 litEventType.Text = d.Type.ToString();
 				
                 litWarning.Text = " Deleting this Event Handler association will stop the event handler from acting for the " + d.Type.ToString() + " event for the " + litLevel.Text + ".";
@@ -82,9 +82,9 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
                 SPEventReceiverDefinition d = list.EventReceivers[eListHandlerId];
                 litSeq.Text = d.SequenceNumber.ToString();
-                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
+                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly);
                 litEventID.Text = d.Id.ToString();
-                litClass.Text = HttpUtility.HtmlEncode(d.Class.ToString());
+                litClass.Text = HttpUtility.HtmlEncode(d.Class);
                 litEventType.Text = d.Type.ToString();
 
                 litWarning.Text = " Deleting this Event Handler association will stop the event handler from acting for the " + d.Type.ToString() + " event for the " + litLevel.Text + ".";
@@ -103,9 +103,9 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
                 SPEventReceiverDefinition d = web.ContentTypes[ctname].EventReceivers[eCTHandlerId];
                 litSeq.Text = d.SequenceNumber.ToString();
-                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
+                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly);
                 litEventID.Text = d.Id.ToString();
-                litClass.Text = HttpUtility.HtmlEncode(d.Class.ToString());
+                litClass.Text = HttpUtility.HtmlEncode(d.Class);
                 litEventType.Text = d.Type.ToString();
 
                 litWarning.Text = " Deleting this Event Handler association will stop the event handler from acting for the " + d.Type.ToString() + " event for the " + litLevel.Text + ".";
@@ -119,7 +119,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 {
                     try
                     {
-                        Guid erid = new Guid(litEventID.Text.ToString());
+                        Guid erid = new Guid(litEventID.Text);
                         
                         SPEventReceiverDefinition d = web.EventReceivers[erid];
                         d.Delete();
@@ -140,7 +140,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                     try
                     {
                         string listname = HttpUtility.HtmlDecode(litLevel.Text.Replace("List : ", ""));
-                        Guid erid = new Guid(litEventID.Text.ToString());
+                        Guid erid = new Guid(litEventID.Text);
                         
                         SPList list = web.Lists[listname];
 

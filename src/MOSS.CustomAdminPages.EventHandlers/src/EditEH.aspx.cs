@@ -62,9 +62,9 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 SPEventReceiverDefinition d = web.EventReceivers[eWebHandlerId];
 
                 // populate Event Receiver tab
-                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
-                litClass.Text = HttpUtility.HtmlEncode(d.Class.ToString());
-                litLevel.Text = "Site : " + HttpUtility.HtmlEncode(web.Title.ToString());
+                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly);
+                litClass.Text = HttpUtility.HtmlEncode(d.Class);
+                litLevel.Text = "Site : " + HttpUtility.HtmlEncode(web.Title);
                 litEventID.Text = d.Id.ToString();
                 litEventType.Text = d.Type.ToString();
                 TxtSequence.Text = d.SequenceNumber.ToString();
@@ -80,9 +80,9 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 // populate Web Event Receiver tab
                 SPList list = web.Lists[listname];
                 SPEventReceiverDefinition d = list.EventReceivers[eListHandlerId];
-                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly.ToString());
-                litClass.Text = HttpUtility.HtmlEncode(d.Class.ToString());
-                litLevel.Text = "List : " + HttpUtility.HtmlEncode(list.Title.ToString());
+                litAsm.Text = HttpUtility.HtmlEncode(d.Assembly);
+                litClass.Text = HttpUtility.HtmlEncode(d.Class);
+                litLevel.Text = "List : " + HttpUtility.HtmlEncode(list.Title);
                 litEventID.Text = d.Id.ToString();
                 litEventType.Text = d.Type.ToString();
                 TxtSequence.Text = d.SequenceNumber.ToString();
@@ -111,7 +111,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
             {
                 SPWeb web = SPContext.GetContext(this.Context).Web;
                 {
-                    Guid erid = new Guid(litEventID.Text.ToString());
+                    Guid erid = new Guid(litEventID.Text);
 
                     SPEventReceiverDefinition d = web.EventReceivers[erid];
                     d.SequenceNumber = Int32.Parse(TxtSequence.Text);
@@ -124,7 +124,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                 SPWeb web = SPContext.GetContext(this.Context).Web;
                 {
                     string listname = HttpUtility.HtmlDecode(litLevel.Text.Replace("List : ",""));
-                    Guid erid = new Guid(litEventID.Text.ToString());
+                    Guid erid = new Guid(litEventID.Text);
                     SPList list = web.Lists[listname];
 
                     SPEventReceiverDefinition d = list.EventReceivers[erid];

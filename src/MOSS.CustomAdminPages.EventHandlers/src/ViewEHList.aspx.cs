@@ -35,8 +35,8 @@ namespace MOSS.CustomAdminPages.EventHandlers
         {
             base.OnLoad(e);
 
-            string FilCon = FilterByCo.SelectedValue.ToString();
-            string FilType = FilterByType.SelectedValue.ToString();
+            string FilCon = FilterByCo.SelectedValue;
+            string FilType = FilterByType.SelectedValue;
             if (FilCon == String.Empty) FilCon = "ALL";
             if (FilType == string.Empty) FilType = "ALL";
 
@@ -68,7 +68,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                                     }
                                 }
                                 bAlternating = !bAlternating;
-                                sb.Append(RenderEventHandler("LIS", curList.Title, ed.Class.ToString(), ed.Type.ToString(), ed.Assembly.ToString(), ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
+                                sb.Append(RenderEventHandler("LIS", curList.Title, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
                             }
                         }
                     }
@@ -92,7 +92,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                                 delUrl = ViewEHListPage.DELITEMPAGE + "?level=site&erid=" + ed.Id.ToString() + "&list=";
                             }
                         }
-                        sb.Append(RenderEventHandler("SIT", web.Title, ed.Class.ToString(), ed.Type.ToString(), ed.Assembly.ToString(), ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
+                        sb.Append(RenderEventHandler("SIT", web.Title, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
                     }
                 }
                 // ContentType level
@@ -107,7 +107,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                             bAlternating = !bAlternating;
                             editUrl = "";
                             delUrl = "";
-                            sb.Append(RenderEventHandler("CON", ct.Name, ed.Class.ToString(), ed.Type.ToString(), ed.Assembly.ToString(), ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
+                            sb.Append(RenderEventHandler("CON", ct.Name, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
                         }
                     }
                 }
