@@ -38,15 +38,15 @@ namespace MOSS.CustomAdminPages.EventHandlers
 
             if (!Page.IsPostBack)
             {
-                string thistype = Request.QueryString["level"].ToString();
+                string level = Request.QueryString["level"].ToString();
                 string EventReceiverId = Request.QueryString["erid"].ToString();
                 string listname = Request.QueryString["list"].ToString();
 
-                if (thistype == "site")
+                if (level == "site")
                 {
                     PopSite(EventReceiverId);
                 }
-                if (thistype == "list")
+                if (level == "list")
                 {
                     PopList(EventReceiverId, listname);
                 }
