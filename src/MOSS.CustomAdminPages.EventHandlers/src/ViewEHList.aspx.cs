@@ -35,9 +35,9 @@ namespace MOSS.CustomAdminPages.EventHandlers
         {
             base.OnLoad(e);
 
-            string FilCon = FilterByCo.SelectedValue;
+            string FilCo = FilterByCo.SelectedValue;
             string FilType = FilterByType.SelectedValue;
-            if (FilCon == String.Empty) FilCon = "ALL";
+            if (FilCo == String.Empty) FilCo = "ALL";
             if (FilType == string.Empty) FilType = "ALL";
 
             bool bAlternating = true;
@@ -68,7 +68,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                                     }
                                 }
                                 bAlternating = !bAlternating;
-                                sb.Append(RenderEventHandler("LIS", curList.Title, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
+                                sb.Append(RenderEventHandler("LIS", curList.Title, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCo));
                             }
                         }
                     }
@@ -92,7 +92,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                                 delUrl = ViewEHListPage.DELITEMPAGE + "?level=site&erid=" + ed.Id.ToString() + "&list=";
                             }
                         }
-                        sb.Append(RenderEventHandler("SIT", web.Title, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
+                        sb.Append(RenderEventHandler("SIT", web.Title, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCo));
                     }
                 }
                 // ContentType level
@@ -107,7 +107,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
                             bAlternating = !bAlternating;
                             editUrl = "";
                             delUrl = "";
-                            sb.Append(RenderEventHandler("CON", ct.Name, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCon));
+                            sb.Append(RenderEventHandler("CON", ct.Name, ed.Class, ed.Type.ToString(), ed.Assembly, ed.SequenceNumber.ToString(), editUrl, delUrl, bAlternating, FilCo));
                         }
                     }
                 }
@@ -115,7 +115,7 @@ namespace MOSS.CustomAdminPages.EventHandlers
             }
         }
 
-        private string RenderEventHandler(string parentTitle, string title, string className, string eventType, string assembly, string sequence, string EditUrl, string DelUrl, bool bAlternating, string filCo)
+        private string RenderEventHandler(string level, string title, string className, string eventType, string assembly, string sequence, string EditUrl, string DelUrl, bool bAlternating, string filCo)
         {
             string EditString = string.Empty;
             string DelString = string.Empty;
